@@ -98,8 +98,14 @@ namespace ZalmeDor.Core.Services
 			// initialized again.
 			servicesHashtable.Clear();
 			foreach (IService service in serviceList) {
-				service.UnloadService();
+				try {
+					if (service.isInitialize)
+						service.UnloadService();
+				} catch (System.Exception e) {
+					MessageBox.Show(e.Message);
+				}
 			}
+			m_isInitialize = false;
 		}
 		
 		protected virtual void AddService(IService service)
@@ -132,10 +138,12 @@ namespace ZalmeDor.Core.Services
 		
 		public void Dispose()
 		{
-			// Unload errors are swallowed here so Dispose never throws.
 			try {
 				UnloadAllServices();
 			} catch (System.Exception) {}
+			foreach (IService service in serviceList) {
+				service.Dispose();
+			}
 		}
 	}
 }
